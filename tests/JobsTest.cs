@@ -282,6 +282,7 @@ public class JobsTest : IClassFixture<JobsTest.ArcMap>
 				while(arcMap.Clicks.Count == 0) Thread.Sleep(5);
 				Process.Start("xdotool", "keydown F12").WaitForExit();
 			});
+			f12.IsBackground = true;
 			f12.Start();
 			try
 			{
