@@ -42,7 +42,7 @@ int SetCursorPos(int x, int y)
 	return 1;
 }
 
-void mouse_event(unsigned int dwFlags, unsigned int dx, unsigned int dy, unsigned int dwData, unsigned long dwExtraInfo)
+void mouse_event(unsigned int dwFlags, unsigned int dx, unsigned int dy, unsigned int dwData, unsigned int dwExtraInfo)
 {
 	Display *d = display();
 	if(dwFlags & MOUSEEVENTF_LEFTDOWN) XTestFakeButtonEvent(d, 1, True, CurrentTime);
@@ -50,12 +50,12 @@ void mouse_event(unsigned int dwFlags, unsigned int dx, unsigned int dy, unsigne
 	XFlush(d);
 }
 
-/* vKey: F1..F24 (0x70..0x87), else a digit or capital letter, whose code is its keysym */
+/* vKey: one of F1..F24 (0x70..0x87), as Agis asks for F12 */
 short GetAsyncKeyState(int vKey)
 {
 	Display *d = display();
 	char keys[32];
-	KeyCode k = XKeysymToKeycode(d, vKey >= 0x70 && vKey <= 0x87 ? XK_F1 + vKey - 0x70 : vKey);
+	KeyCode k = XKeysymToKeycode(d, XK_F1 + vKey - 0x70);
 	XQueryKeymap(d, keys);
 	return k && (keys[k / 8] & (1 << (k % 8))) ? (short)0x8000 : 0;
 }
