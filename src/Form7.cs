@@ -48,7 +48,8 @@ namespace Agis
 		protected override void OnMouseClick(MouseEventArgs e)
 		{
 			base.OnMouseClick(e);
-			if(e.Button == MouseButtons.Left)
+			// bez ArcMap (a tedy bez snímku) není z čeho barvu vzít
+			if(e.Button == MouseButtons.Left && f6.myBitmap != null)
 			{
 				Point p = PointToScreen(e.Location);
 				f6.setBaseColor(p.X, p.Y);

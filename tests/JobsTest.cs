@@ -207,6 +207,13 @@ public class JobsTest : IClassFixture<JobsTest.ArcMap>
 	{
 		WithAgis(f6 =>
 		{
+			// Agis started with no ArcMap has no screenshot: a click picks nothing
+			FieldInfo myBitmap = typeof(Form6).GetField("myBitmap", BindingFlags.NonPublic | BindingFlags.Instance);
+			object screenshot = myBitmap.GetValue(f6);
+			myBitmap.SetValue(f6, null);
+			Click(652, 302);
+			Assert.True(Get<TextBox>(f6, "posX").Enabled);
+			myBitmap.SetValue(f6, screenshot);
 			Click(652, 302);
 			Assert.Equal("245, 15, 5", Text(f6, "labBaseColor"));
 			Assert.Equal(Color.FromArgb(245, 15, 5), Get<PictureBox>(f6, "picBaseColor").BackColor);
@@ -230,6 +237,9 @@ public class JobsTest : IClassFixture<JobsTest.ArcMap>
 			Assert.Equal("235, 0, 5", Text(f6, "labLowColor"));
 			Assert.Equal("255, 35, 5", Text(f6, "labHighColor"));
 			Assert.Equal(Color.FromArgb(255, 35, 5), Get<PictureBox>(f6, "picHighColor").BackColor);
+			Type(f6, "R", "300");
+			Assert.Equal("255", Text(f6, "R"));
+			Assert.Equal(255, Get<TrackBar>(f6, "rBar").Value);
 		});
 	}
 
