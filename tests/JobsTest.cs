@@ -9,7 +9,7 @@ using System.Windows.Forms;
 using Agis;
 using Xunit;
 
-// Jobs of shared/JOBS.md, run on Form6 as Program starts it, under Xvfb, over the ArcMap stand-in.
+// What a user does with Agis, done on Form6 as Program starts it, under Xvfb, over the ArcMap stand-in.
 public class JobsTest : IClassFixture<JobsTest.ArcMap>
 {
 	static readonly Color Background = Color.FromArgb(200, 220, 180);
